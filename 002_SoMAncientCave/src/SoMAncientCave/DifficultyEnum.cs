@@ -1,0 +1,10 @@
+namespace SoMAncientCave
+{
+    /// <summary>
+    /// Listed in increasing order of difficulty.
+    /// </summary>
+    public enum DifficultyEnum
+    {
+        CASUAL, HARD, REALLYHARD
+    }
+}
