@@ -143,9 +143,9 @@ namespace BonusPatcher.Properties {
         /// <summary>
         ///   Looks up a localized resource of type System.Drawing.Bitmap.
         /// </summary>
-        internal static System.Drawing.Bitmap GTRANS {
+        internal static System.Drawing.Bitmap NORNEVIO {
             get {
-                object obj = ResourceManager.GetObject("GTRANS", resourceCulture);
+                object obj = ResourceManager.GetObject("NORNEVIO", resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
