@@ -1,0 +1,54 @@
+using System.Linq;
+using SoMAncientCave.acnew.mapgen;
+using Xunit;
+
+namespace SoMAncientCave.Tests
+{
+    public class TreeGeneratorTests
+    {
+        private const byte MARKER = 0x94;
+
+        /// <summary>
+        /// Map23's grass, with a 4x4 block of tree markers at (4, 4) and a stray marker at (12, 12).
+        /// </summary>
+        private static TileDataBlock markedMap()
+        {
+            TileDataBlock map = new TileDataBlock();
+            map.width = 16;
+            map.height = 16;
+            TileUtil.fill(map, 0xBB, 0x04);
+            TileUtil.fill(map, 4, 4, 4, 4, 0xBB, MARKER);
+            map.layer2Data[12 * 16 + 12] = MARKER;
+            return map;
+        }
+
+        [Fact]
+        public void placeTrees_turnsAMarkerBlockIntoATreeAndClearsStrays()
+        {
+            TileDataBlock old = markedMap();
+            WorldMapTests.captureLog(() => Tileset0TreeGeneratorOld.placeTrees(old, MARKER));
+            TileDataBlock tiles = markedMap();
+            Tileset0TreeGenerator.placeTrees(tiles, 0);
+
+            foreach (TileDataBlock map in new[] { old, tiles })
+            {
+                Assert.DoesNotContain(MARKER, map.layer2Data);
+                // the stray marker becomes invisible over grass
+                Assert.Equal(0, map.layer2Data[12 * 16 + 12]);
+                Assert.Equal(148, map.layer1Data[12 * 16 + 12]);
+                // the crown's top row and the row below it
+                Assert.Equal(new byte[] { 89, 90, 89, 90 }, map.layer2Data.Skip(4 * 16 + 4).Take(4));
+                Assert.Equal(new byte[] { 148, 148, 148, 148 }, map.layer1Data.Skip(4 * 16 + 4).Take(4));
+                Assert.Equal(new byte[] { 105, 106, 105, 106 }, map.layer2Data.Skip(5 * 16 + 4).Take(4));
+                Assert.Equal(new byte[] { 108, 109, 108, 109 }, map.layer1Data.Skip(5 * 16 + 4).Take(4));
+                // the trimmed lower block: its trunk, then the stumps two rows past the markers
+                Assert.Equal(new byte[] { 107, 108 }, map.layer2Data.Skip(7 * 16 + 5).Take(2));
+                Assert.Equal(new byte[] { 103, 104 }, map.layer2Data.Skip(8 * 16 + 5).Take(2));
+                Assert.Equal(new byte[] { 75, 76 }, map.layer1Data.Skip(9 * 16 + 5).Take(2));
+                Assert.Equal(0x04, map.layer2Data[3 * 16 + 4]);
+            }
+            Assert.Equal(old.layer1Data, tiles.layer1Data);
+            Assert.Equal(old.layer2Data, tiles.layer2Data);
+        }
+    }
+}
