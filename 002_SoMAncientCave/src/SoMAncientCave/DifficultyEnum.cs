@@ -5,6 +5,6 @@ namespace SoMAncientCave
     /// </summary>
     public enum DifficultyEnum
     {
-        CASUAL, HARD, REALLYHARD
+        EASY, CASUAL, HARD, REALLYHARD
     }
 }
