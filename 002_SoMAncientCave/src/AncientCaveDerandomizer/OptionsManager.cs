@@ -81,6 +81,8 @@ namespace AncientCaveDerandomizer
             checkboxProperties[c] = propertyName;
             checkboxPropertiesInv[propertyName] = c;
             totalSize++;
+
+            c.CheckedChanged += ListenerCallback;
         }
 
         /// <summary>
@@ -767,6 +769,10 @@ namespace AncientCaveDerandomizer
                         {
                             throw new OptionsException(versionDetected, properties[propertyName] + " is not a valid value for " + propertyName);
                         }
+                    }
+                    else
+                    {
+                        upDown.Value = new decimal(val);
                     }
                 }
                 else if (o is ComboBox)
