@@ -99,10 +99,10 @@ namespace SoMAncientCave.Tests
 
             Func<int, int, int, int, int> entry = (row, weapon, cycle, frame) => CODE + row * 1536 + weapon * 512 + cycle * 32 + frame * 2;
             Assert.Equal(0, rom[entry(4, 1, 7, 0)] | rom[entry(4, 1, 7, 0) + 1]);
-            // yellow leaves the frames outside the pants unchanged
-            Assert.Equal(new[] { 248, 0, 0 }, colour(rom, entry(2, 1, 5, 3)));
-            Assert.Equal(new[] { 64, 64, 64 }, colour(rom, entry(2, 0, 5, 3)));
-            Assert.NotEqual(new[] { 64, 64, 64 }, colour(rom, entry(2, 0, 5, 6)));
+            // yellow leaves the pants frames unchanged
+            Assert.Equal(new[] { 248, 0, 248 }, colour(rom, entry(2, 1, 5, 3)));
+            Assert.NotEqual(new[] { 64, 64, 64 }, colour(rom, entry(2, 0, 5, 3)));
+            Assert.Equal(new[] { 64, 64, 64 }, colour(rom, entry(2, 0, 5, 6)));
             // white and dark night move every channel up or down, and keep the inventory colours
             Assert.All(colour(rom, entry(0, 0, 3, 4)), c => Assert.True(c >= 112));
             Assert.All(colour(rom, entry(1, 0, 3, 4)), c => Assert.True(c <= 16));

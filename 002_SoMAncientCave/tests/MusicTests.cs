@@ -77,9 +77,16 @@ namespace SoMAncientCave.Tests
                 0xE4, 0x05, 0x20, 0x31, 0xE5, 0x05, 0xC6, 0xE6, 0x10, 0x11, 0x10, 0xFA, loop & 0xFF, (loop >> 8) & 0xFF);
             Assert.Equal(channels[1], channels[0] + 31);
             assertBytes(channels[1], 0xE2, 0xD9, 0x20, 0x28, 0xC4, 0xE4, 0x05, 0x00, 0xFA, (channels[1] + 5) & 0xFF, ((channels[1] + 5) >> 8) & 0xFF);
-            for (int c = 2; c < 8; c++)
+            Assert.Equal(channels[1] + 11, channels[2]);
+            // DE and EA skip their two parameters; two conditional loops in a row, both unrolled; at
+            // the loop point past them the octave; a slide after 48 of a triplet 64 with 16 left, and
+            // one after 96 of a 96 with nothing left; the jump back to the octave
+            loop = channels[2] + 9;
+            assertBytes(channels[2], 0xE2, 0xD9, 0x20, 0x28, 0xC4, 0x10, 0x13, 0x12, 0x13, 0xE4, 0x05,
+                0x05, 0xD6, 0x05, 0x06, 0xBD, 0x02, 0xD6, 0x05, 0x06, 0xFA, loop & 0xFF, (loop >> 8) & 0xFF);
+            for (int c = 3; c < 8; c++)
             {
-                Assert.Equal(channels[1] + 11 + (c - 2), channels[c]);
+                Assert.Equal(channels[2] + 23 + (c - 3), channels[c]);
                 Assert.Equal(0xF2, rom[channels[c]]);
             }
             Assert.Equal(channels[7] + 1, offset);
@@ -106,11 +113,14 @@ namespace SoMAncientCave.Tests
             assertBytes(channels[0], 0xF8, 0x94, 0xE2, 0xD9, 0x20, 0x28, 0xC4, 0xE4, 0x04, 0xEA, 0x20, 0xEE, 0x04, 0xD2, 0x80,
                 0x12, 0x1E, 0xE5, 0x06, 0xB8, 0xE6, 0x00, 0x02, 0x00, 0xFA, loop & 0xFF, (loop >> 8) & 0xFF);
             assertBytes(channels[1], 0xE2, 0xD9, 0x20, 0x28, 0xC4, 0x00, 0xFA, (channels[1] + 5) & 0xFF, ((channels[1] + 5) >> 8) & 0xFF);
-            for (int c = 2; c < 8; c++)
+            for (int c = 2; c < 7; c++)
             {
                 assertBytes(channels[c], 0xE2, 0xD9, 0x20, 0x28, 0xC4, 0xF2);
             }
-            Assert.Equal(channels[7] + 6, offset);
+            // two conditional loops in a row, both unrolled, then the loop point and the jump to it
+            loop = channels[7] + 9;
+            assertBytes(channels[7], 0xE2, 0xD9, 0x20, 0x28, 0xC4, 0x00, 0x0F, 0x11, 0x0F, 0xE5, 0xFA, loop & 0xFF, (loop >> 8) & 0xFF);
+            Assert.Equal(channels[7] + 13, offset);
             assertBytes(info.sampleTablesOffset + 3 * 32, 0x13, 0x00, 0x00, 0x00);
             Assert.Equal(new ushort[] { 0x13 }, size.sampleTable);
         }

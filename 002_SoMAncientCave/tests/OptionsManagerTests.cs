@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using AncientCaveDerandomizer;
 using SoMAncientCave;
@@ -153,6 +154,29 @@ namespace SoMAncientCave.Tests
             Assert.Equal(1, tabs.SelectedIndex);
             Assert.Equal(new[] { true, true, false }, Enumerable.Range(0, 3).Select(items.GetItemChecked));
             Assert.Equal("0B4C0D00", manager.getOptionsString());
+        }
+
+        [Fact]
+        public void packedCode_holdsPowerOfTwoMaximaAndPassesAGroupWithNoButtonChecked()
+        {
+            OptionsManager edges = new OptionsManager();
+            RadioButton[] group = { new RadioButton { Checked = true }, new RadioButton(), new RadioButton() };
+            TrackBar bar = new TrackBar { Minimum = 0, Maximum = 8, Value = 8 };
+            NumericUpDown upDown = new NumericUpDown { Minimum = 0, Maximum = 16, Value = 16 };
+            edges.addRadioButtonGroup(group, "group", new[] { "a", "b", "c" });
+            edges.addTrackbar(bar, "bar", new[] { "full" }, new[] { 8 });
+            edges.addNumericUpDown(upDown, "upDown");
+
+            // bits 0-1 radio index 0, 2-5 trackbar 8, 6-10 up-down 16
+            Assert.Equal("440000", edges.getOptionsString());
+            // index 3 has no button, so the group is left with none checked
+            edges.setOptions("470000");
+            Assert.True(group.All(button => !button.Checked));
+            Assert.Equal(8, bar.Value);
+            Assert.Equal(16m, upDown.Value);
+            Task<string> code = Task.Run(() => edges.getOptionsString());
+            Assert.True(code.Wait(10000));
+            Assert.Equal("440000", code.Result);
         }
 
         [Fact]

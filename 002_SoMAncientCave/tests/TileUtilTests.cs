@@ -102,7 +102,7 @@ namespace SoMAncientCave.Tests
         }
 
         [Fact]
-        public void makeStraightPath_paintsFromTheMinCornerToTheMaxCorner()
+        public void makeStraightPath_paintsFromStartToEnd()
         {
             TileDataBlock data = map(8, 8, 0, 0);
             TileUtil.makeStraightPath(data, 6, 2, 2, 2, 0, 5, 6);
@@ -114,9 +114,11 @@ namespace SoMAncientCave.Tests
 
             TileDataBlock diagonal = map(8, 8, 0, 0);
             TileUtil.makeStraightPath(diagonal, 1, 5, 5, 1, 0, 5, 6);
-            Assert.Equal(6, diagonal.layer2Data[1 * 8 + 1]);
-            Assert.Equal(6, diagonal.layer2Data[5 * 8 + 5]);
-            Assert.Equal(0, diagonal.layer2Data[5 * 8 + 1]);
+            Assert.Equal(6, diagonal.layer2Data[5 * 8 + 1]);
+            Assert.Equal(6, diagonal.layer2Data[3 * 8 + 3]);
+            Assert.Equal(6, diagonal.layer2Data[1 * 8 + 5]);
+            Assert.Equal(0, diagonal.layer2Data[1 * 8 + 1]);
+            Assert.Equal(0, diagonal.layer2Data[5 * 8 + 5]);
         }
 
         [Fact]
@@ -145,6 +147,7 @@ namespace SoMAncientCave.Tests
             rom[0x85007] = 0x10;
             byte[] events =
             {
+                0, 0, 1, 50 * 2, 50 * 2,       // piece 1 at (50, 50), before the first marker: not drawn
                 0xFF,
                 0, 0, 1, 10 * 2, 20 * 2,       // piece 1 at (10, 20), layer 1
                 0xFE,

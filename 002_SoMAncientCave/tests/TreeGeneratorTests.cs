@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using SoMAncientCave.acnew.mapgen;
 using Xunit;
@@ -49,6 +50,41 @@ namespace SoMAncientCave.Tests
             }
             Assert.Equal(old.layer1Data, tiles.layer1Data);
             Assert.Equal(old.layer2Data, tiles.layer2Data);
+        }
+
+        /// <summary>
+        /// Grass with a marker column two wide and six tall at the left edge, the right edge or both.
+        /// </summary>
+        private static TileDataBlock edgeMap(bool leftEdge, bool rightEdge)
+        {
+            TileDataBlock map = new TileDataBlock();
+            map.width = 16;
+            map.height = 16;
+            TileUtil.fill(map, 0xBB, 0x04);
+            if (leftEdge) TileUtil.fill(map, 0, 0, 2, 6, 0xBB, MARKER);
+            if (rightEdge) TileUtil.fill(map, 14, 0, 2, 6, 0xBB, MARKER);
+            return map;
+        }
+
+        [Fact]
+        public void placeTrees_trimsAnEdgeBlockWithoutLookingAcrossTheMap()
+        {
+            Action<TileDataBlock>[] generators = { map => Tileset0TreeGeneratorOld.placeTrees(map, MARKER), map => Tileset0TreeGenerator.placeTrees(map, 0) };
+            foreach (Action<TileDataBlock> placeTrees in generators)
+            {
+                TileDataBlock left = edgeMap(true, false);
+                TileDataBlock right = edgeMap(false, true);
+                TileDataBlock both = edgeMap(true, true);
+                WorldMapTests.captureLog(() => { placeTrees(left); placeTrees(right); placeTrees(both); });
+                // each half comes out the same whatever stands at the other edge
+                for (int y = 0; y < 16; y++)
+                {
+                    Assert.Equal(left.layer1Data.Skip(y * 16).Take(8), both.layer1Data.Skip(y * 16).Take(8));
+                    Assert.Equal(left.layer2Data.Skip(y * 16).Take(8), both.layer2Data.Skip(y * 16).Take(8));
+                    Assert.Equal(right.layer1Data.Skip(y * 16 + 8).Take(8), both.layer1Data.Skip(y * 16 + 8).Take(8));
+                    Assert.Equal(right.layer2Data.Skip(y * 16 + 8).Take(8), both.layer2Data.Skip(y * 16 + 8).Take(8));
+                }
+            }
         }
     }
 }

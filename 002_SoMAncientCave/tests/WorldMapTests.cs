@@ -80,6 +80,19 @@ namespace SoMAncientCave.Tests
         }
 
         [Fact]
+        public void generateWorldMapStructure_givesATownOnTheGridOnlyItsOwnDoorsToppedUpToTwo()
+        {
+            WorldMapGrid grid = new WorldMapGrid();
+            grid.setOccupied(0, 0).setWidth(64).setHeight(48).setConnectable(true).setMapType("town").setTileset("forest")
+                .connections[(int)ObjDir.DOWN] = 20;
+            string log = captureLog(() => WorldMapGenerator.generateWorldMapStructure(new Random(7), grid, 64, 48));
+
+            string[] made = log.Split('\n').Where(line => line.Contains("Making adjacent map from 0/0 ")).ToArray();
+            Assert.Equal(2, made.Length);
+            Assert.Contains(made, line => line.Contains(" to 0/1 "));
+        }
+
+        [Fact]
         public void logWorldMap_drawsEachCellWithItsExits()
         {
             WorldMapGrid grid = new WorldMapGrid();
@@ -109,6 +122,14 @@ namespace SoMAncientCave.Tests
                 "[mapdata] xxxxxxx|     |",
                 "[mapdata] xxxxxxx\\-----/",
             }, lines);
+
+            // rows between the bounds with no cells at all are drawn empty
+            WorldMapGrid below = new WorldMapGrid();
+            below.setOccupied(0, 2).setMapType("field");
+            lines = captureLog(below.logWorldMap).Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+            Assert.Equal(1 + 3 * 7, lines.Length);
+            Assert.True(lines.Skip(1).Take(14).All(line => line == "[mapdata] xxxxxxx"));
+            Assert.Equal("[mapdata] | fld |", lines[18]);
         }
 
         private class RecordingTilesetGenerator : TilesetGenerator

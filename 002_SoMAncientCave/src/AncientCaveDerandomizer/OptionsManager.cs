@@ -139,7 +139,7 @@ namespace AncientCaveDerandomizer
         /// <summary>
         /// The text code writes the name at the same position as the bar's value in values, and
         /// reading it sets the bar to that value. The packed code stores the raw bar value in
-        /// ceil(log2(Maximum)) bits, so a Maximum of 10 gives 4 bits.
+        /// ceil(log2(Maximum + 1)) bits, so a Maximum of 10 gives 4 bits and one of 8 gives 4.
         /// </summary>
         public void addTrackbar(TrackBar bar, string propertyName, string[] valueNames, int[] values)
         {
@@ -151,7 +151,7 @@ namespace AncientCaveDerandomizer
                 }
             }
 
-            int bitsNeeded = (int)Math.Ceiling(Math.Log(bar.Maximum, 2));
+            int bitsNeeded = (int)Math.Ceiling(Math.Log(bar.Maximum + 1, 2));
 
             options[totalSize] = bar;
             totalSize += bitsNeeded;
@@ -167,12 +167,12 @@ namespace AncientCaveDerandomizer
         }
 
         /// <summary>
-        /// The packed code stores the integer part of the value in ceil(log2(Maximum)) bits, so a
-        /// Maximum of 100 gives 7 bits. The text code keeps the full decimal value.
+        /// The packed code stores the integer part of the value in ceil(log2(Maximum + 1)) bits, so
+        /// a Maximum of 100 gives 7 bits. The text code keeps the full decimal value.
         /// </summary>
         public void addNumericUpDown(NumericUpDown upDown, string propertyName)
         {
-            int bitsNeeded = (int)Math.Ceiling(Math.Log((double)upDown.Maximum, 2));
+            int bitsNeeded = (int)Math.Ceiling(Math.Log((double)upDown.Maximum + 1, 2));
 
             options[totalSize] = upDown;
             totalSize += bitsNeeded;
@@ -271,11 +271,13 @@ namespace AncientCaveDerandomizer
 
         /// <summary>
         /// This must be wired to the box's ItemCheck event. Without it the state list stays at its
-        /// initial values and the box is never encoded as changed.
+        /// initial values and the box is never encoded as changed. Listeners hear each check
+        /// change from here, once the new state is recorded.
         /// </summary>
         public void processCheckedListBoxEvent(CheckedListBox clb, ItemCheckEventArgs e)
         {
             checkedListBoxStates[clb][e.Index] = e.NewValue == CheckState.Checked;
+            ListenerCallback(clb, e);
         }
 
         public interface OptionsListener
@@ -330,7 +332,7 @@ namespace AncientCaveDerandomizer
                 else if (o is TrackBar)
                 {
                     TrackBar bar = (TrackBar)o;
-                    int bitsNeeded = (int)Math.Ceiling(Math.Log(bar.Maximum, 2));
+                    int bitsNeeded = (int)Math.Ceiling(Math.Log(bar.Maximum + 1, 2));
                     int val = bar.Value;
                     // If the bar value appears more than once in values, the last match wins.
                     int index = -1;
@@ -349,7 +351,7 @@ namespace AncientCaveDerandomizer
                 else if (o is NumericUpDown)
                 {
                     NumericUpDown upDown = (NumericUpDown)o;
-                    int bitsNeeded = (int)Math.Ceiling(Math.Log((double)upDown.Maximum, 2));
+                    int bitsNeeded = (int)Math.Ceiling(Math.Log((double)upDown.Maximum + 1, 2));
                     double val = (double)upDown.Value;
                     if (val != numericUpDownInitialValues[upDown])
                     {
@@ -460,6 +462,7 @@ namespace AncientCaveDerandomizer
                 {
                     RadioButton[] buttons = (RadioButton[])o;
                     int bitsNeeded = (int)Math.Ceiling(Math.Log(buttons.Length, 2));
+                    int groupEnd = n + bitsNeeded;
                     for (int i = 0; i < buttons.Length; i++)
                     {
                         if (buttons[i].Checked)
@@ -479,18 +482,18 @@ namespace AncientCaveDerandomizer
                                 n++;
                             }
 
-                            // If no button is checked, no bits are written and n does not advance.
-                            // The next control then starts at an offset the reader will not
-                            // expect.
                             break;
                         }
                     }
+                    // If no button is checked, the group's bits stay 0 and n still moves past
+                    // them, so the next control starts where the reader expects it.
+                    n = groupEnd;
 
                 }
                 else if (o is TrackBar)
                 {
                     TrackBar bar = (TrackBar)o;
-                    int bitsNeeded = (int)Math.Ceiling(Math.Log(bar.Maximum, 2));
+                    int bitsNeeded = (int)Math.Ceiling(Math.Log(bar.Maximum + 1, 2));
                     int val = bar.Value;
                     for (int j = bitsNeeded - 1; j >= 0; j--)
                     {
@@ -509,7 +512,7 @@ namespace AncientCaveDerandomizer
                 else if (o is NumericUpDown)
                 {
                     NumericUpDown upDown = (NumericUpDown)o;
-                    int bitsNeeded = (int)Math.Ceiling(Math.Log((double)upDown.Maximum, 2));
+                    int bitsNeeded = (int)Math.Ceiling(Math.Log((double)upDown.Maximum + 1, 2));
                     int val = (int)upDown.Value;
                     for (int j = bitsNeeded - 1; j >= 0; j--)
                     {
@@ -940,7 +943,7 @@ namespace AncientCaveDerandomizer
                 else if (o is TrackBar)
                 {
                     TrackBar bar = (TrackBar)o;
-                    int bitsNeeded = (int)Math.Ceiling(Math.Log(bar.Maximum, 2));
+                    int bitsNeeded = (int)Math.Ceiling(Math.Log(bar.Maximum + 1, 2));
                     int val = 0;
                     for (int j = bitsNeeded - 1; j >= 0; j--)
                     {
@@ -956,7 +959,7 @@ namespace AncientCaveDerandomizer
                 else if (o is NumericUpDown)
                 {
                     NumericUpDown upDown = (NumericUpDown)o;
-                    int bitsNeeded = (int)Math.Ceiling(Math.Log((double)upDown.Maximum, 2));
+                    int bitsNeeded = (int)Math.Ceiling(Math.Log((double)upDown.Maximum + 1, 2));
                     int val = 0;
                     for (int j = bitsNeeded - 1; j >= 0; j--)
                     {

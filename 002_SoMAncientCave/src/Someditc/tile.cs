@@ -222,12 +222,14 @@ namespace Someditc
                         }
                         else
                         {
-                            bufferG.FillRectangle(new SolidBrush(c), j * m, i * m, m, m);
+                            using (SolidBrush brush = new SolidBrush(c)) bufferG.FillRectangle(brush, j * m, i * m, m, m);
                         }
                     }
                 }
             }
             g.DrawImage(buffer, xpos * m, ypos * m);
+            bufferG.Dispose();
+            buffer.Dispose();
         }
 
         /// <summary>
@@ -267,11 +269,13 @@ namespace Someditc
                         }
 
                         Color c = Color.FromArgb(arg0, arg1, arg2);
-                        bufferG.FillRectangle(new SolidBrush(c), j * m, i * m, m, m);
+                        using (SolidBrush brush = new SolidBrush(c)) bufferG.FillRectangle(brush, j * m, i * m, m, m);
                     }
                 }
             }
             g.DrawImage(buffer, xpos * m, ypos * m);
+            bufferG.Dispose();
+            buffer.Dispose();
         }
 
         /// <summary>
@@ -360,11 +364,13 @@ namespace Someditc
                         {
                             newI = m * 7 - i * m;
                         }
-                        bufferG.FillRectangle(new SolidBrush(c), newJ, newI, m, m);
+                        using (SolidBrush brush = new SolidBrush(c)) bufferG.FillRectangle(brush, newJ, newI, m, m);
                     }
                 }
             }
             g.DrawImage(buffer, xpos * m, ypos * m);
+            bufferG.Dispose();
+            buffer.Dispose();
         }
 
         public void DrawXMirror(int xpos, int ypos, int m, Graphics g, SNESPalette p, bool drawIndex0, bool highlight)
@@ -401,11 +407,13 @@ namespace Someditc
 
                         Color c = Color.FromArgb(arg0, arg1, arg2);
                         // Column j goes to column 7 - j, so the tile is flipped left to right.
-                        bufferG.FillRectangle(new SolidBrush(c), m * 7 - j * m, i * m, m, m);
+                        using (SolidBrush brush = new SolidBrush(c)) bufferG.FillRectangle(brush, m * 7 - j * m, i * m, m, m);
                     }
                 }
             }
             g.DrawImage(buffer, xpos * m, ypos * m);
+            bufferG.Dispose();
+            buffer.Dispose();
         }
 
         /// <summary>

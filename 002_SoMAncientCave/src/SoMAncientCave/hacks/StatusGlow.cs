@@ -105,7 +105,7 @@ namespace SoMAncientCave.hacks
                                     break;
 
                                 case 2:     // yellow
-                                    if (nopantsGlow)
+                                    if (!defaultColor && !nopantsGlow)
                                     {
                                         col.add(48, -48, 48);
                                         col.add((int)(sin1 * sin1 * sin1 * pulseAdd), (int)(sin1 * sin1 * sin1 * pulseSubtract), (int)(sin1 * sin1 * sin1 * pulseAdd));

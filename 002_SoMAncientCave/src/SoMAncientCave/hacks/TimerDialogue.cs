@@ -371,8 +371,9 @@ namespace SoMAncientCave.hacks
 
         /// <summary>
         /// This routine prints two adjacent 16-bit words from an argument, each pointing into bank
-        /// 7E. The low word takes up to four digits in A233-A236, and the high word takes up to
-        /// four digits in A22F-A232. The result is high*10000 + low when low is below 10000.
+        /// 7E. The low word takes up to four digits in A233-A236, all four when the high word is
+        /// not 0, and the high word takes up to four digits in A22F-A232. The result is
+        /// high*10000 + low when low is below 10000.
         /// </summary>
         private void print32BitValueToDialogue(byte[] outRom, ref int newCodeOffset, Layer3Changes layer3)
         {
@@ -486,18 +487,33 @@ namespace SoMAncientCave.hacks
             outRom[newCodeOffset++] = 0x7e;
             outRom[newCodeOffset++] = 0xc2;
             outRom[newCodeOffset++] = 0x20;
-            // The first loop writes at most four digits, ending when X reaches A232. If the
-            // quotient reaches 0 first, it discards the saved offset and returns, and the high
-            // word is not printed.
+            // The first loop writes four digits, ending when X reaches A232. If the quotient
+            // reaches 0 first, the high word at the saved offset + 2 is looked at: when it is 0,
+            // the saved offset is discarded and the routine returns; otherwise 0 is pushed, so the
+            // low word is padded with zeros up to A233 before the high word is printed.
             outRom[newCodeOffset++] = 0xca;
             outRom[newCodeOffset++] = 0xe0;
             outRom[newCodeOffset++] = 0x32;
             outRom[newCodeOffset++] = 0xa2;
             outRom[newCodeOffset++] = 0xf0;
-            outRom[newCodeOffset++] = 0x0d;
+            outRom[newCodeOffset++] = 0x1d;
             outRom[newCodeOffset++] = 0xad;
             outRom[newCodeOffset++] = 0x14;
             outRom[newCodeOffset++] = 0x42;
+            outRom[newCodeOffset++] = 0xd0;
+            outRom[newCodeOffset++] = 0x15;
+            // TXY / LDA $01,S / TAX / LDA $7E0002,X, then PHP / TYX / PLP keeps its zero flag
+            outRom[newCodeOffset++] = 0x9b;
+            outRom[newCodeOffset++] = 0xa3;
+            outRom[newCodeOffset++] = 0x01;
+            outRom[newCodeOffset++] = 0xaa;
+            outRom[newCodeOffset++] = 0xbf;
+            outRom[newCodeOffset++] = 0x02;
+            outRom[newCodeOffset++] = 0x00;
+            outRom[newCodeOffset++] = 0x7e;
+            outRom[newCodeOffset++] = 0x08;
+            outRom[newCodeOffset++] = 0xbb;
+            outRom[newCodeOffset++] = 0x28;
             outRom[newCodeOffset++] = 0xd0;
             outRom[newCodeOffset++] = 0x05;
             outRom[newCodeOffset++] = 0x68;
@@ -505,6 +521,9 @@ namespace SoMAncientCave.hacks
             outRom[newCodeOffset++] = 0x20;
             outRom[newCodeOffset++] = 0xfa;
             outRom[newCodeOffset++] = 0x6b;
+            outRom[newCodeOffset++] = 0xa9;
+            outRom[newCodeOffset++] = 0x00;
+            outRom[newCodeOffset++] = 0x00;
             outRom[newCodeOffset++] = 0x48;
             int branchEndOffset = newCodeOffset + 2;
             outRom[newCodeOffset++] = 0x80;

@@ -202,11 +202,9 @@ namespace SoMAncientCave.acnew.mapgen
         }
 
         /// <summary>
-        /// Paints circles along the line between the two points. Despite their names, xDist holds
-        /// the y span and yDist the x span, and each is used for the other axis, so the result is
-        /// still consistent. The path always runs from the min corner to the max corner, so for
-        /// points like (0, 10) to (10, 0) it draws the other diagonal. If start equals end,
-        /// totalDist is 0 and the division gives NaN.
+        /// Paints circles along the line from the start point to the end point. Despite their
+        /// names, xDist holds the y span and yDist the x span; their sum sets the number of steps.
+        /// If start equals end, totalDist is 0 and the division gives NaN.
         /// </summary>
         public static void makeStraightPath(TileDataBlock map, int startX, int startY, int endX, int endY, int radius, byte l1, byte l2)
         {
@@ -219,8 +217,8 @@ namespace SoMAncientCave.acnew.mapgen
             int totalDist = xDist + yDist;
             for (int count = 0; count <= totalDist; count++) {
                 double pctTraveled = (double)count / (double)totalDist;
-                int paintX = (int)(absMinX + (pctTraveled * yDist));
-                int paintY = (int)(absMinY + (pctTraveled * xDist));
+                int paintX = (int)(startX + (pctTraveled * (endX - startX)));
+                int paintY = (int)(startY + (pctTraveled * (endY - startY)));
                 TileUtil.fillCircle(map, paintX, paintY, radius, l1, l2);
             }
         }
@@ -491,7 +489,7 @@ namespace SoMAncientCave.acnew.mapgen
                             // placed at its offset.
                             if (outerIndex == 1) {
                                 ret.layer1Data[mapY * 128 + mapX] = mapPiece.data[pieceY * mapPiece.width + pieceX];
-                            } else {
+                            } else if (outerIndex == 2) {
                                 ret.layer2Data[mapY * 128 + mapX] = mapPiece.data[pieceY * mapPiece.width + pieceX];
                             }
                         }

@@ -98,14 +98,17 @@ namespace SoMAncientCave.acnew.mapgen
                 orig[i] = trees[i];
             }
             // Only block rows y = 2, 6, 10, ... are trimmed. A lone block is removed, and the
-            // outer column of each end block of a run is removed.
+            // outer column of each end block of a run is removed. Past the map's left or right
+            // edge there is no tree.
             for (int y = 2; y < map.height - 2; y += 4)
             {
                 for (int x = 0; x < map.width; x += 2)
                 {
                     int checkLeft = x - 2;
                     int checkRight = x + 2;
-                    if (orig[y * map.width + x] && !orig[y * map.width + checkLeft] && !orig[y * map.width + checkRight])
+                    bool treeLeft = checkLeft >= 0 && orig[y * map.width + checkLeft];
+                    bool treeRight = checkRight < map.width && orig[y * map.width + checkRight];
+                    if (orig[y * map.width + x] && !treeLeft && !treeRight)
                     {   //3 wide trees get removed
                         for (int j = 0; j < 2; j++)
                         {
@@ -115,12 +118,12 @@ namespace SoMAncientCave.acnew.mapgen
                             }
                         }
                     }
-                    if (orig[y * map.width + x] && !orig[y * map.width + checkLeft] && orig[y * map.width + checkRight])
+                    if (orig[y * map.width + x] && !treeLeft && treeRight)
                     {   //only tree squares on right side remain
                         trees[y*map.width+x] = false;
                         trees[(y+1)*map.width+x] = false;
                     }
-                    if (orig[y * map.width + x] && orig[y * map.width + checkLeft] && !orig[y * map.width + checkRight])
+                    if (orig[y * map.width + x] && treeLeft && !treeRight)
                     {   //only tree squares on left side remain
                         trees[y*map.width+x+1] = false;
                         trees[(y+1)*map.width+x+1] = false;

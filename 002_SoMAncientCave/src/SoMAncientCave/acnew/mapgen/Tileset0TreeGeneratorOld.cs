@@ -118,14 +118,16 @@ namespace SoMAncientCave.acnew.mapgen
             }
             // Only every other block row (y = 2, 6, 10, ...) is trimmed. On those rows a lone
             // block is removed, and the outer column of each end block is removed, so a run of
-            // three blocks keeps four columns.
+            // three blocks keeps four columns. Past the map's left or right edge there is no tree.
             for (int y = 2; y < map.height - 2; y += 4)
             {
                 for (int x = 0; x < map.width; x += 2)
                 {
                     int checkLeft = x - 2;
                     int checkRight = x + 2;
-                    if (orig[y * map.width + x] && !orig[y * map.width + checkLeft] && !orig[y * map.width + checkRight])
+                    bool treeLeft = checkLeft >= 0 && orig[y * map.width + checkLeft];
+                    bool treeRight = checkRight < map.width && orig[y * map.width + checkRight];
+                    if (orig[y * map.width + x] && !treeLeft && !treeRight)
                     {   //3 wide trees get removed
                         for (int j = 0; j < 2; j++)
                         {
@@ -135,12 +137,12 @@ namespace SoMAncientCave.acnew.mapgen
                             }
                         }
                     }
-                    if (orig[y * map.width + x] && !orig[y * map.width + checkLeft] && orig[y * map.width + checkRight])
+                    if (orig[y * map.width + x] && !treeLeft && treeRight)
                     {   //only tree squares on right side remain
                         trees[y*map.width+x] = false;
                         trees[(y+1)*map.width+x] = false;
                     }
-                    if (orig[y * map.width + x] && orig[y * map.width + checkLeft] && !orig[y * map.width + checkRight])
+                    if (orig[y * map.width + x] && treeLeft && !treeRight)
                     {   //only tree squares on left side remain
                         trees[y*map.width+x+1] = false;
                         trees[(y+1)*map.width+x+1] = false;

@@ -83,11 +83,11 @@ namespace SoMAncientCave.acnew.mapgen
                 }
                 else
                 {
-                    // Appending the existing edges can list an edge twice. The loop below only
-                    // tops the list up to two and never removes duplicates.
+                    // A town already on the grid keeps the edges it has, and the loop below tops
+                    // them up to two distinct edges.
                     var foundConn = new List<int>(existingTile.connections.Keys);
                     srcTilesetName = existingTile.tilesetName;
-                    connectionFromPreviousDirs.AddRange(foundConn);
+                    connectionFromPreviousDirs = foundConn;
                     while (connectionFromPreviousDirs.Count < 2)
                     {
                         var newDoor = r.Next() % 4;
@@ -212,8 +212,8 @@ namespace SoMAncientCave.acnew.mapgen
                     var newConnTypeIndex = 0;
 
                     // tries limits random steps per branch, and is reset when a connector switches
-                    // tilesets. A step into any occupied cell always ends the walk, whether it
-                    // becomes a merge or not.
+                    // tilesets. A step into any occupied cell other than one this cell already has
+                    // a door to ends the walk, whether it becomes a merge or not.
                     while (numFieldSquares < branchLength && tries < 50)
                     {
                         var temp = newDoorDirs[r.Next()%newDoorDirs.Count];
@@ -222,6 +222,9 @@ namespace SoMAncientCave.acnew.mapgen
                         tries++;
 
                         var possibleTile = mapGrid.getTile(possibleNewX, possibleNewY);
+                        // A step back through an existing door, such as to the cell the walk came
+                        // from, is no merge: another direction is tried.
+                        if (possibleTile != null && mapGrid.getTile(currentX, currentY).connections.ContainsKey(temp)) continue;
                         if (possibleTile != null)
                         { 
                             // A branch merges into an existing cell only when that cell is

@@ -123,9 +123,8 @@ namespace SoMAncientCave.acnew.mapgen
                 for (int dy = 0; dy < WY; dy++) {
                     string row = "";
                     for (int x = minX; x <= maxX; x++) {
-                        // Assumes every y between minY and maxY has a row dictionary. A y with no
-                        // entries throws KeyNotFoundException.
-                        if (occupiedTiles[y].ContainsKey(x)) {
+                        // A y between minY and maxY with no entries is drawn as an empty row.
+                        if (occupiedTiles.ContainsKey(y) && occupiedTiles[y].ContainsKey(x)) {
                             MapTile mapTile = occupiedTiles[y][x];
                             if (dy == 0) {
                                 char leftPadding = '-';

@@ -320,15 +320,14 @@ namespace SoMAncientCave.hacks.music
                             byte[] ff4NoteDurationValues = new byte[] { 192, 144, 96, 72, 64, 48, 36, 32, 24, 16, 12, 8, 6, 4, 3 };
 
                             int noteStart = p1;
-                            // The pitch-slide split indexes the duration table with the raw source
-                            // length, not the order-corrected one. p1 and the remaining ticks must
-                            // both be keys of durationMap, or the lookups below throw. For
-                            // example, length 2 (96) with p1 = 48 gives 48 + 48, that is indices 5
-                            // and 5.
-                            int noteEnd = ff4NoteDurationValues[length] - p1;
+                            // The duration table is in output order, so it is indexed with the
+                            // order-corrected length. p1 and any remaining ticks must both be keys
+                            // of durationMap, or the lookups below throw. For example, length 2
+                            // (96) with p1 = 48 gives 48 + 48, that is indices 5 and 5.
+                            int noteEnd = ff4NoteDurationValues[orderCorrection[length]] - p1;
 
                             int noteStartVal = durationMap[noteStart];
-                            int noteEndVal = durationMap[noteEnd];
+                            int noteEndVal = noteEnd > 0 ? durationMap[noteEnd] : 0;
 
                             // Set note length
                             byte startRestOpcode = (byte)(note * 0x0F + noteStartVal);
@@ -336,9 +335,12 @@ namespace SoMAncientCave.hacks.music
 
                             channelBytes.Add(new CustomMusic.SongCommand(new byte[] { 0xD6, (byte)p2, (byte)p3 }));
 
-                            // rest for remaining time
-                            byte finalEndRest = (byte)(180 + noteEndVal);
-                            channelBytes.Add(new CustomMusic.SongCommand(new byte[] { finalEndRest }));
+                            // rest for remaining time, unless the slide's delay took the whole note
+                            if (noteEnd > 0)
+                            {
+                                byte finalEndRest = (byte)(180 + noteEndVal);
+                                channelBytes.Add(new CustomMusic.SongCommand(new byte[] { finalEndRest }));
+                            }
                             // Slide parameters last for one note only. They are cleared so the
                             // next note is written plainly.
                             p1 = -1;
@@ -414,7 +416,8 @@ namespace SoMAncientCave.hacks.music
                         {
                             // The jump target is a command index. Stage two writes it only when
                             // that index was already mapped, which holds because loopStart is
-                            // always set before the channel's 0xF4 is reached.
+                            // always set before the channel's 0xF4 is reached. Unrolling a loop
+                            // before it moves the index along with the commands.
                             channelBytes.Add(new CustomMusic.SongCommand(new byte[] { 0xFA, (byte)loopStart, (byte)(loopStart >> 8) }, readPos - 1));
                             debugLog("Looping to " + loopStart.ToString("X"), "sd3");
                         }
@@ -502,11 +505,11 @@ namespace SoMAncientCave.hacks.music
                         }
 
                         // Per-sample scaling is applied only once a 0xF2 volume has set
-                        // currentGeneralVolume. Re-sending is skipped when the factor is
-                        // unchanged.
-                        if (sampleVolume.ContainsKey(currentSampleFf4) && currentGeneralVolume != 0)
+                        // currentGeneralVolume. A sample with no factor uses 1. Re-sending is
+                        // skipped when the factor is unchanged.
+                        if (currentGeneralVolume != 0)
                         {
-                            double mod = sampleVolume[currentSampleFf4];
+                            double mod = sampleVolume.ContainsKey(currentSampleFf4) ? sampleVolume[currentSampleFf4] : 1;
                             if (currentVolume != mod)
                             {
                                 currentVolume = mod;
@@ -541,8 +544,8 @@ namespace SoMAncientCave.hacks.music
                         if (sampleVolume.ContainsKey(currentSampleFf4))
                         {
                             modifier = sampleVolume[currentSampleFf4];
-                            currentVolume = modifier;
                         }
+                        currentVolume = modifier;
                         currentGeneralVolume = volume2;
                         int newValue = (int)(volume2 * modifier);
                         if (newValue > 0xFF)
@@ -617,11 +620,13 @@ namespace SoMAncientCave.hacks.music
                     else if (opcode == 0xDE)
                     {
                         readPos++;
+                        readPos++;
                         debugLog("Unknown DE, 2 params", "ff4");
                     }
                     else if (opcode == 0xEA)
                     {
-                        // This opcode and unrecognised opcodes consume no parameter bytes.
+                        // Its two parameter bytes are skipped. Unrecognised opcodes consume none.
+                        readPos += 2;
                         debugLog("Unknown EA, 2 params", "ff4");
                     }
                     else if (opcode == 0xE0)
@@ -761,6 +766,20 @@ namespace SoMAncientCave.hacks.music
                             }
 
                             chan.InsertRange(fireOpcodePos, insertCommands);
+
+                            // Commands after the loop moved by the change in length, so the jump
+                            // back to one of them and the scan index move with them.
+                            int shift = insertCommands.Count - (i - fireOpcodePos + 1);
+                            foreach (CustomMusic.SongCommand command in chan)
+                            {
+                                int jumpTarget = command.commands[0] == 0xFA ? command.commands[1] + (command.commands[2] << 8) : -1;
+                                if (jumpTarget > i)
+                                {
+                                    command.commands[1] = (byte)(jumpTarget + shift);
+                                    command.commands[2] = (byte)((jumpTarget + shift) >> 8);
+                                }
+                            }
+                            i += shift;
 
                             fireOpcodePos = -1;
                             fireOpcodeCheckPos = -1;

@@ -338,8 +338,9 @@ namespace SoMAncientCave.hacks.music {
 							debugLog("Ending channel; total note length = " + noteLength, "ct");
 						} else {
 							// loopPoint is an index into this channel's command list, not a byte
-							// offset. The 0xFA operand is rewritten later into an absolute output
-							// address by the convertOffsets pass.
+							// offset. Unrolling a loop before it moves the index along with the
+							// commands, and the convertOffsets pass rewrites the 0xFA operand into
+							// an absolute output address.
 							currentArr.Add(new CustomMusic.SongCommand(new byte[] { 0xFA, (byte)loopPoint, (byte)(loopPoint >> 8) }, readPtr - 1));
 							debugLog("Looping to " + loopPoint.ToString("X") + "; total note length = " + noteLength, "ff6");
 						}
@@ -716,6 +717,18 @@ namespace SoMAncientCave.hacks.music {
 							}
 
 							curList.InsertRange(possiblePoint1, pasteUs);
+
+							// Commands after the loop moved by the change in length, so the jump
+							// back to one of them and the scan index move with them.
+							int shift = pasteUs.Count - (checkCmd - possiblePoint1 + 1);
+							foreach (CustomMusic.SongCommand command in curList) {
+								int jumpTarget = command.commands[0] == 0xFA ? command.commands[1] + (command.commands[2] << 8) : -1;
+								if (jumpTarget > checkCmd) {
+									command.commands[1] = (byte)(jumpTarget + shift);
+									command.commands[2] = (byte)((jumpTarget + shift) >> 8);
+								}
+							}
+							checkCmd += shift;
 
 							possiblePoint1 = -1;
 							possiblePoint2 = -1;

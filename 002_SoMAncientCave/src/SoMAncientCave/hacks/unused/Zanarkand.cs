@@ -958,10 +958,9 @@ namespace SoMAncientCave.hacks.unused {
 
                 sample = new short[newLength];
                 for (int i = 0; i < newLength; i++) {
-                    // lookup is forced even and then doubled when indexing bytes, so it reads
-                    // every other 16-bit sample. Each clamp keeps lookup * 2 + 1 inside the data
-                    // only while lookup stays below half the byte count.
-                    int lookup = (int)(i / sizeModifier);
+                    // lookup is the byte index of the source sample, kept even and inside the
+                    // data by the checks below.
+                    int lookup = (int)(i / sizeModifier) * 2;
                     if (lookup % 2 != 0) {
                         lookup--;
                     }
@@ -974,7 +973,7 @@ namespace SoMAncientCave.hacks.unused {
                     }
 
                     // Samples are read as little-endian signed 16-bit values.
-                    sample[i] = (short)(data[lookup * 2] + (data[lookup * 2 + 1] << 8));
+                    sample[i] = (short)(data[lookup] + (data[lookup + 1] << 8));
 
                 }
             } catch (Exception except) {
