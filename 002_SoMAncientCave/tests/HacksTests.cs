@@ -155,6 +155,9 @@ namespace SoMAncientCave.Tests
 
             byte[] jsl = { 0x22, 0x00, 0x00, 0xF0 };
             Assert.Equal(7, count(rom, start, offset, jsl));
+            // the 32-bit print reads the high word (LDA $01,S / TAX / LDA $7E0002,X) before it ends on
+            // a short low word, so a nonzero high word still gets the low word's zeros and its digits
+            Assert.Equal(1, count(rom, eventAddress(25), eventAddress(13), new byte[] { 0xA3, 0x01, 0xAA, 0xBF, 0x02, 0x00, 0x7E }));
         }
 
         [Fact]
