@@ -586,7 +586,6 @@ namespace BonusPatcher
         }
         private string calcMD5(string filePath)
         {
-            string returnValue;
             // 4194817 is 0x400201, so files up to and including the headered ROM size are hashed.
             // Larger files get an empty string, which matches none of the expected hashes.
             if (new FileInfo(filePath).Length < 4194817)
@@ -601,14 +600,13 @@ namespace BonusPatcher
                     fs.Position = (header = (fs.Length == 0x400200 ? 0x200 : 0x0));
                     // BitConverter.ToString yields uppercase hex pairs joined by dashes, the
                     // format of the hash literals compared against.
-                    returnValue = BitConverter.ToString(MD5.Create().ComputeHash(fs));
+                    return BitConverter.ToString(MD5.Create().ComputeHash(fs));
                 }
             }
             else
             {
                 return String.Empty;
             }
-            return returnValue;
         }
         /// <summary>
         /// Both patch-file checks must pass, or the form closes. The array entries are filled only
@@ -646,7 +644,7 @@ namespace BonusPatcher
                 Close();
             }
         }
-        private void applyIPS(string romPath, int x)
+        private void applyIPS(string romPath, int index)
         {
             // File.OpenWrite does not truncate, so bytes not named by a record keep their original
             // values.
@@ -654,26 +652,26 @@ namespace BonusPatcher
             {
                 // Starts at 5 to step over the five-byte "PATCH" magic. The loop ends when only
                 // the three-byte "EOF" trailer is left, because then i + 3 equals the length.
-                for (int i = 5; i + 3 < ips[x].Length; )
+                for (int i = 5; i + 3 < ips[index].Length; )
                 {
                     // Each record begins with a three-byte big-endian offset into the headerless
                     // ROM. The copier header is added on top, so bytes 01 23 45 with a 0x200
                     // header seek to 0x012545.
-                    fs.Position = header + (ips[x][i] << 16) + (ips[x][i + 1] << 8) + ips[x][i + 2];
-                    if (((ips[x][i + 3] << 8) + ips[x][i + 4]) != 0x0000)
+                    fs.Position = header + (ips[index][i] << 16) + (ips[index][i + 1] << 8) + ips[index][i + 2];
+                    if (((ips[index][i + 3] << 8) + ips[index][i + 4]) != 0x0000)
                     {
                         // A nonzero two-byte size means that many literal bytes follow the
                         // record's five-byte head, and the next record starts right after them.
-                        fs.Write(ips[x], i + 5, (ips[x][i + 3] << 8) + ips[x][i + 4]);
-                        i += 5 + ((ips[x][i + 3] << 8) + ips[x][i + 4]);
+                        fs.Write(ips[index], i + 5, (ips[index][i + 3] << 8) + ips[index][i + 4]);
+                        i += 5 + ((ips[index][i + 3] << 8) + ips[index][i + 4]);
                     }
                     else
                     {
                         // A size of zero marks a run: a two-byte count and one fill byte follow,
                         // so the record is always 8 bytes long.
-                        for (int j = 0; j < ((ips[x][i + 5] << 8) + ips[x][i + 6]); j++)
+                        for (int j = 0; j < ((ips[index][i + 5] << 8) + ips[index][i + 6]); j++)
                         {
-                            fs.WriteByte(ips[x][i + 7]);
+                            fs.WriteByte(ips[index][i + 7]);
                         }
                         i += 8;
                     }
@@ -704,12 +702,12 @@ namespace BonusPatcher
         private void buttonBrowse_Click(object sender, EventArgs e)
         {
             
-            OpenFileDialog saveDialog = new OpenFileDialog();
-            saveDialog.Filter = @"Seiken Densetsu 3 (J) ROM (*.sfc; *.smc; *.swc)|*.sfc;*.smc;*.swc|Alle Dateien (*.*)|*.*";
-            saveDialog.InitialDirectory = Directory.GetCurrentDirectory();
-            if (saveDialog.ShowDialog() == DialogResult.OK)
+            OpenFileDialog openDialog = new OpenFileDialog();
+            openDialog.Filter = @"Seiken Densetsu 3 (J) ROM (*.sfc; *.smc; *.swc)|*.sfc;*.smc;*.swc|Alle Dateien (*.*)|*.*";
+            openDialog.InitialDirectory = Directory.GetCurrentDirectory();
+            if (openDialog.ShowDialog() == DialogResult.OK)
             {
-                this.textBoxPath.Text = saveDialog.FileName;
+                this.textBoxPath.Text = openDialog.FileName;
                 this.buttonStart.Focus();
             }
         }
