@@ -44,10 +44,9 @@ namespace SoMAncientCave.acnew.mapgen
             // Maps each direction code to the code for the edge that faces it from the
             // neighbouring cell.
             var oppositeDir = new Dictionary<int, int>() { { 0, 1 }, { 1, 0 }, { 2, 3 }, { 3, 2 } };
-            // Indexed by direction code. Despite the names, mapMoveDelta is the x step and
-            // typeMoveDelta is the y step, so 0 -> (0,-1), 1 -> (0,1), 2 -> (-1,0), 3 -> (1,0).
-            var mapMoveDelta = new int[] { 0, 0, -1, 1 };
-            var typeMoveDelta = new int[] { -1, 1, 0, 0 };
+            // Indexed by direction code: 0 -> (0,-1), 1 -> (0,1), 2 -> (-1,0), 3 -> (1,0).
+            var xMoveDelta = new int[] { 0, 0, -1, 1 };
+            var yMoveDelta = new int[] { -1, 1, 0, 0 };
             var townsToConnectThroughAnotherMap = new List<XyPos>();
             townsToConnectThroughAnotherMap.Add(townCenter);
             var numPopulatedTowns = 1;
@@ -216,15 +215,15 @@ namespace SoMAncientCave.acnew.mapgen
                     // a door to ends the walk, whether it becomes a merge or not.
                     while (numFieldSquares < branchLength && tries < 50)
                     {
-                        var temp = newDoorDirs[r.Next()%newDoorDirs.Count];
-                        var possibleNewX = currentX + mapMoveDelta[temp];
-                        var possibleNewY = currentY + typeMoveDelta[temp];
+                        var stepDir = newDoorDirs[r.Next()%newDoorDirs.Count];
+                        var possibleNewX = currentX + xMoveDelta[stepDir];
+                        var possibleNewY = currentY + yMoveDelta[stepDir];
                         tries++;
 
                         var possibleTile = mapGrid.getTile(possibleNewX, possibleNewY);
                         // A step back through an existing door, such as to the cell the walk came
                         // from, is no merge: another direction is tried.
-                        if (possibleTile != null && mapGrid.getTile(currentX, currentY).connections.ContainsKey(temp)) continue;
+                        if (possibleTile != null && mapGrid.getTile(currentX, currentY).connections.ContainsKey(stepDir)) continue;
                         if (possibleTile != null)
                         { 
                             // A branch merges into an existing cell only when that cell is
@@ -233,9 +232,9 @@ namespace SoMAncientCave.acnew.mapgen
                             // between them as createConnection does.
                             if (possibleTile.connectable && possibleTile.tilesetName == srcTilesetName)
                             {
-                                var possibleTileDir = oppositeDir[temp];
+                                var possibleTileDir = oppositeDir[stepDir];
                                 var edgeMin = screenEdgeSize + 5;
-                                var maxedge = (temp < 2) ? possibleTile.width : possibleTile.height;
+                                var maxedge = (stepDir < 2) ? possibleTile.width : possibleTile.height;
                                 var edgeMax = maxedge - screenEdgeSize - 5;
                                 var edgeDist = edgeMax - edgeMin;
                                 var possibleSrc = edgeMin + r.Next()%edgeDist;
@@ -243,12 +242,12 @@ namespace SoMAncientCave.acnew.mapgen
                                 possibleTile.connections[possibleTileDir] = possibleSrc;
 
                                 var edgeMinP = screenEdgeSize + 5;
-                                var maxedgeP = (temp < 2) ? mapGrid.getTile(currentX, currentY).width : mapGrid.getTile(currentX, currentY).height;
+                                var maxedgeP = (stepDir < 2) ? mapGrid.getTile(currentX, currentY).width : mapGrid.getTile(currentX, currentY).height;
                                 var edgeMaxP = maxedgeP - screenEdgeSize - 5;
                                 var edgeDistP = edgeMaxP - edgeMinP;
 
                                 var possibleDest = edgeMinP + r.Next() % edgeDistP;
-                                mapGrid.getTile(currentX, currentY).connections[temp] = possibleDest;
+                                mapGrid.getTile(currentX, currentY).connections[stepDir] = possibleDest;
 
                                 LoggingService.logDebug("Making door from " + currentX + "/" + currentY + " (" + possibleDest + ") to " + possibleNewX + "/" + possibleNewY + " (" + possibleSrc + ")", "mapdata");
 
@@ -293,8 +292,8 @@ namespace SoMAncientCave.acnew.mapgen
                                         // TilesetGenerator.generateMaps splits on ':' and parses
                                         // the third field as an int, so tileset names must not
                                         // contain ':'.
-                                        nextMapType = "connector:" + nextMapTilesetName + ":" + temp;
-                                        newConnTypeIndex = temp; 
+                                        nextMapType = "connector:" + nextMapTilesetName + ":" + stepDir;
+                                        newConnTypeIndex = stepDir; 
                                     }
                                 }
 
@@ -509,7 +508,7 @@ namespace SoMAncientCave.acnew.mapgen
                     // screenEdgeSize and width - screenEdgeSize. It is used to place the matching
                     // door on the new field map.
                     var ratio = ((double)door.x - screenEdgeSize)/((double)townMapWidth - screenEdgeSize*2);
-                    var destLocation = (int) (edgeMin + (((double) ratio)*edgeDist));
+                    var destLocation = (int) (edgeMin + (ratio*edgeDist));
                     
                     mapGrid.setOccupied(gridTownPos.x, gridTownPos.y - 1).setConnectable(true)
                         .setWidth(newMapWidths).setHeight(newMapHeights).setMapType("field").setTileset(tileset)
@@ -538,7 +537,7 @@ namespace SoMAncientCave.acnew.mapgen
                     var edgeMax = newMapWidths - screenEdgeSize - 5;
                     var edgeDist = edgeMax - edgeMin;
                     var ratio = ((double)door.x - screenEdgeSize)/((double)townMapWidth - screenEdgeSize*2);
-                    var destLocation = (int) (edgeMin + (((double) ratio)*edgeDist));
+                    var destLocation = (int) (edgeMin + (ratio*edgeDist));
 
                     mapGrid.setOccupied(gridTownPos.x, gridTownPos.y + 1).setConnectable(true)
                         .setWidth(newMapWidths).setHeight(newMapHeights).setMapType("field").setTileset(tileset)
@@ -567,7 +566,7 @@ namespace SoMAncientCave.acnew.mapgen
                     var edgeMax = newMapHeights - screenEdgeSize - 5;
                     var edgeDist = edgeMax - edgeMin;
                     var ratio = ((double) door.y - screenEdgeSize)/((double) townMapHeight - screenEdgeSize*2);
-                    var destLocation = (int)(edgeMin + (((double) ratio)*edgeDist));
+                    var destLocation = (int)(edgeMin + (ratio*edgeDist));
 
                     mapGrid.setOccupied(gridTownPos.x - 1, gridTownPos.y).setConnectable(true)
                         .setWidth(newMapWidths).setHeight(newMapHeights).setMapType("field").setTileset(tileset)
@@ -598,7 +597,7 @@ namespace SoMAncientCave.acnew.mapgen
                 var edgeMax = newMapHeights - screenEdgeSize - 5;
                 var edgeDist = edgeMax - edgeMin;
                 var ratio = ((double) door.y - screenEdgeSize)/((double) townMapHeight - screenEdgeSize*2);
-                var destLocation = (int)(edgeMin + (((double) ratio)*edgeDist));
+                var destLocation = (int)(edgeMin + (ratio*edgeDist));
 
                 mapGrid.setOccupied(gridTownPos.x + 1, gridTownPos.y).setConnectable(true)
                     .setWidth(newMapWidths).setHeight(newMapHeights).setMapType("field").setTileset(tileset)

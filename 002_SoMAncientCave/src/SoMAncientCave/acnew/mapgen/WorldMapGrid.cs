@@ -127,17 +127,17 @@ namespace SoMAncientCave.acnew.mapgen
                         if (occupiedTiles.ContainsKey(y) && occupiedTiles[y].ContainsKey(x)) {
                             MapTile mapTile = occupiedTiles[y][x];
                             if (dy == 0) {
-                                char leftPadding = '-';
+                                char upExit = '-';
                                 if (mapTile.connections.ContainsKey((int)ObjDir.UP)) {
-                                    leftPadding = '^';
+                                    upExit = '^';
                                 }
-                                row += "/--" + leftPadding + "--\\";
+                                row += "/--" + upExit + "--\\";
                             } else if (dy == WY - 1) {
-                                char leftPadding = '-';
+                                char downExit = '-';
                                 if (mapTile.connections.ContainsKey((int)ObjDir.DOWN)) {
-                                    leftPadding = 'v';
+                                    downExit = 'v';
                                 }
-                                row += "\\--" + leftPadding + "--/";
+                                row += "\\--" + downExit + "--/";
                             } else if (dy == (WY / 2) - 1) {
                                 if (x == 0 && y == 0) {
                                     row += "| *** |";
@@ -154,15 +154,15 @@ namespace SoMAncientCave.acnew.mapgen
                                 if (mapTile.mapType != null && mapTile.mapType.StartsWith("connector")) {
                                     abbr = "con";
                                 }
-                                char leftPadding = '|';
+                                char leftExit = '|';
                                 if (mapTile.connections.ContainsKey((int)ObjDir.LEFT)) {
-                                    leftPadding = '<';
+                                    leftExit = '<';
                                 }
-                                char rightPadding = '|';
+                                char rightExit = '|';
                                 if (mapTile.connections.ContainsKey((int)ObjDir.RIGHT)) {
-                                    rightPadding = '>';
+                                    rightExit = '>';
                                 }
-                                row += leftPadding + " " + abbr + " " + rightPadding;
+                                row += leftExit + " " + abbr + " " + rightExit;
                             } else if (dy == (WY / 2) + 1) {
                                 string abbr = "???";
                                 if (mapTile.tilesetName != null && tileToAbbr.ContainsKey(mapTile.tilesetName)) {
