@@ -118,7 +118,7 @@ namespace SoMAncientCave.acnew.mapgen
                 for (int x = 0; x < data.width; x++) {
                     int dispX = x - xpos;
                     int dispY = y - ypos;
-                    double centerDist = Math.Sqrt((double)(dispX * dispX + dispY * dispY));
+                    double centerDist = Math.Sqrt(dispX * dispX + dispY * dispY);
                     if (centerDist <= radius) {
                         data.layer1Data[y * data.width + x] = l1;
                         data.layer2Data[y * data.width + x] = l2;
@@ -163,11 +163,11 @@ namespace SoMAncientCave.acnew.mapgen
             // positions. For example, a 64-wide map with a 10-wide block and a buffer of 2 gives
             // 49 - 2 = 47.
             int horizIterMax = absBufferRight - absBufferLeft;
-            int vertItreMax = absBufferBottom - absBufferTop;
+            int vertIterMax = absBufferBottom - absBufferTop;
 
             for (int count = 0; count < 1000; count++) {
                 int attemptLeftBound = (r.Next() % horizIterMax) + absBufferLeft;
-                int attemptTopBound = (r.Next() % vertItreMax) + absBufferTop;
+                int attemptTopBound = (r.Next() % vertIterMax) + absBufferTop;
                 bool valid = true;
                 for (int blockY = attemptTopBound; blockY < attemptTopBound + block.height + (bufferSize * 2) && valid == true; blockY++) {
                     for (int blockX = attemptLeftBound; blockX < attemptLeftBound + block.width + (bufferSize * 2) && valid == true; blockX++) {
@@ -202,9 +202,9 @@ namespace SoMAncientCave.acnew.mapgen
         }
 
         /// <summary>
-        /// Paints circles along the line from the start point to the end point. Despite their
-        /// names, xDist holds the y span and yDist the x span; their sum sets the number of steps.
-        /// If start equals end, totalDist is 0 and the division gives NaN.
+        /// Paints circles along the line from the start point to the end point. The sum of the x
+        /// and y spans sets the number of steps. If start equals end, totalDist is 0 and the
+        /// division gives NaN.
         /// </summary>
         public static void makeStraightPath(TileDataBlock map, int startX, int startY, int endX, int endY, int radius, byte l1, byte l2)
         {
@@ -212,11 +212,11 @@ namespace SoMAncientCave.acnew.mapgen
             int absMaxX = startX > endX ? startX : endX;
             int absMinY = startY < endY ? startY : endY;
             int absMaxY = startY > endY ? startY : endY;
-            int xDist = absMaxY - absMinY;
-            int yDist = absMaxX - absMinX;
-            int totalDist = xDist + yDist;
+            int yDist = absMaxY - absMinY;
+            int xDist = absMaxX - absMinX;
+            int totalDist = yDist + xDist;
             for (int count = 0; count <= totalDist; count++) {
-                double pctTraveled = (double)count / (double)totalDist;
+                double pctTraveled = (double)count / totalDist;
                 int paintX = (int)(startX + (pctTraveled * (endX - startX)));
                 int paintY = (int)(startY + (pctTraveled * (endY - startY)));
                 TileUtil.fillCircle(map, paintX, paintY, radius, l1, l2);

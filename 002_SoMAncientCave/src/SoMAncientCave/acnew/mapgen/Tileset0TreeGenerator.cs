@@ -14,21 +14,21 @@ namespace SoMAncientCave.acnew.mapgen
         {
             // The marker definition says which layer the marker lives on and which tile number it
             // has.
-            Tilesets.TileDef tileIndex2 = Tilesets.getTileNum(tilesetNum, Tilesets.TILETYPE_TREE_PLACEMENT_INDICATOR);
+            Tilesets.TileDef treeIndicator = Tilesets.getTileNum(tilesetNum, Tilesets.TILETYPE_TREE_PLACEMENT_INDICATOR);
 
             byte[] layer2 = new byte[map.layer2Data.Length];
             bool[] trees = new bool[map.layer2Data.Length];
 
             // This is a reference to the map's own array, not a copy. The later leftover-marker
             // checks therefore see tiles already written in this run.
-            byte[] layerInQuestion = tileIndex2.layer2 ? map.layer2Data : map.layer1Data;
+            byte[] layerInQuestion = treeIndicator.layer2 ? map.layer2Data : map.layer1Data;
 
             for (int i = 0; i < map.layer2Data.Length; i++)
             {
                 // layer2 is a snapshot taken before any writes. It is used only by the first pass,
                 // whatever layer the marker is on.
                 layer2[i] = layerInQuestion[i];
-                trees[i] = layer2[i] == tileIndex2.tileNum;
+                trees[i] = layer2[i] == treeIndicator.tileNum;
             }
 
             //first pass
@@ -52,7 +52,7 @@ namespace SoMAncientCave.acnew.mapgen
                     {
                         for(int i=0; i<2; i++)
                         {
-                            if(layer2[(y+j)*map.width + x+i] == tileIndex2.tileNum) treesInSquare++;
+                            if(layer2[(y+j)*map.width + x+i] == treeIndicator.tileNum) treesInSquare++;
                         }
                     }
                     for (int j = 0; j < 2; j++)
@@ -191,7 +191,7 @@ namespace SoMAncientCave.acnew.mapgen
                                 // A leftover marker that is not part of a kept tree is cleared to
                                 // invisible plus grass. Cells already rewritten by an upper
                                 // block's trunk or stump no longer match and are left alone.
-                                if (layerInQuestion[y * map.width + x] == tileIndex2.tileNum)
+                                if (layerInQuestion[y * map.width + x] == treeIndicator.tileNum)
                                 {
                                     Tilesets.setForMap(map, tilesetNum, x, y, Tilesets.TILETYPE_INVISIBLE_NONCOLLISIONLAYER);
                                     Tilesets.setForMap(map, tilesetNum, x, y, Tilesets.TILETYPE_GRASS_NOCOLLISION_SPRITES_ON_TOP);
@@ -214,7 +214,7 @@ namespace SoMAncientCave.acnew.mapgen
                             }
                             else
                             {
-                                if(layerInQuestion[y * map.width + x+1] == tileIndex2.tileNum)
+                                if(layerInQuestion[y * map.width + x+1] == treeIndicator.tileNum)
                                 {
                                     Tilesets.setForMap(map, tilesetNum, x + 1, y, Tilesets.TILETYPE_INVISIBLE_NONCOLLISIONLAYER);
                                     Tilesets.setForMap(map, tilesetNum, x + 1, y, Tilesets.TILETYPE_GRASS_NOCOLLISION_SPRITES_ON_TOP);
@@ -271,7 +271,7 @@ namespace SoMAncientCave.acnew.mapgen
                             }
                             else
                             {
-                                if(layerInQuestion[(y + 1) * map.width + x] == tileIndex2.tileNum)
+                                if(layerInQuestion[(y + 1) * map.width + x] == treeIndicator.tileNum)
                                 {
                                     Tilesets.setForMap(map, tilesetNum, x, y + 1, Tilesets.TILETYPE_INVISIBLE_NONCOLLISIONLAYER);
                                     Tilesets.setForMap(map, tilesetNum, x, y + 1, Tilesets.TILETYPE_GRASS_NOCOLLISION_SPRITES_ON_TOP);
@@ -321,7 +321,7 @@ namespace SoMAncientCave.acnew.mapgen
                             {
                                 // Leftover marker outside a kept tree: cleared to invisible plus
                                 // grass.
-                                if(layerInQuestion[(y + 1) * map.width + x + 1] == tileIndex2.tileNum)
+                                if(layerInQuestion[(y + 1) * map.width + x + 1] == treeIndicator.tileNum)
                                 {
                                     Tilesets.setForMap(map, tilesetNum, x + 1, y + 1, Tilesets.TILETYPE_INVISIBLE_NONCOLLISIONLAYER);
                                     Tilesets.setForMap(map, tilesetNum, x + 1, y + 1, Tilesets.TILETYPE_GRASS_NOCOLLISION_SPRITES_ON_TOP);
