@@ -53,7 +53,7 @@ namespace SoMAncientCave
             outRom[newCodeOffset++] = 0xd0;
             outRom[newCodeOffset++] = 0x03;
             outRom[newCodeOffset++] = 0xa9;
-            outRom[newCodeOffset++] = (byte)((numMaps * 2));
+            outRom[newCodeOffset++] = endNum;
             outRom[newCodeOffset++] = 0x00;
             // CLC, then ADC #imm16 adds a difficulty bias: Casual +2, Hard +12, Really Hard +24,
             // and Easy adds nothing. Example: 40 on Hard becomes 52.

@@ -124,7 +124,7 @@ namespace SoMAncientCave.hacks
                                     if (!defaultColor)
                                     {
                                         col.add(-96, -64, -128);
-                                        col.add((int)(sin1 * sin1 * sin1 * pulseAdd), (int)(0), (int)(sin1 * sin1 * sin1 * pulseSubtract));
+                                        col.add((int)(sin1 * sin1 * sin1 * pulseAdd), 0, (int)(sin1 * sin1 * sin1 * pulseSubtract));
                                     }
                                     break;
 
@@ -195,7 +195,7 @@ namespace SoMAncientCave.hacks
 
 
             // restore the original palette
-            int SIN_TABLE = newCodeOffset;
+            int RESTORE_PALETTE = newCodeOffset;
             outRom[newCodeOffset++] = 0x5a;         // phy
             outRom[newCodeOffset++] = 0xda;         // phx
             outRom[newCodeOffset++] = 0xc2;         // 16 bit A
@@ -254,7 +254,7 @@ namespace SoMAncientCave.hacks
             outRom[newCodeOffset++] = 0x6b;         // rtl
 
             // collect the active status flags
-            int CONFIRM_SELECT_IN_INVENTORY = newCodeOffset;
+            int COLLECT_STATUS_FLAGS = newCodeOffset;
             outRom[newCodeOffset++] = 0x5a;         // phy
             outRom[newCodeOffset++] = 0xc2;         // 16 bit A
             outRom[newCodeOffset++] = 0x20;
@@ -455,9 +455,9 @@ namespace SoMAncientCave.hacks
             outRom[newCodeOffset++] = 0xf0;         // beq
             outRom[newCodeOffset++] = 0x04;
             outRom[newCodeOffset++] = 0x22;         // jsl restore palette
-            outRom[newCodeOffset++] = (byte)SIN_TABLE;
-            outRom[newCodeOffset++] = (byte)(SIN_TABLE >> 8);
-            outRom[newCodeOffset++] = (byte)((SIN_TABLE >> 16) + 0xc0);
+            outRom[newCodeOffset++] = (byte)RESTORE_PALETTE;
+            outRom[newCodeOffset++] = (byte)(RESTORE_PALETTE >> 8);
+            outRom[newCodeOffset++] = (byte)((RESTORE_PALETTE >> 16) + 0xc0);
             outRom[newCodeOffset++] = 0xa9;         // lda 0
             outRom[newCodeOffset++] = 0x00;
             outRom[newCodeOffset++] = 0x9f;         // sta
@@ -749,9 +749,9 @@ namespace SoMAncientCave.hacks
             outRom[newCodeOffset++] = 0xd0;         // bne
             outRom[newCodeOffset++] = 0x04;
             outRom[newCodeOffset++] = 0x22;
-            outRom[newCodeOffset++] = (byte)CONFIRM_SELECT_IN_INVENTORY;
-            outRom[newCodeOffset++] = (byte)(CONFIRM_SELECT_IN_INVENTORY >> 8);
-            outRom[newCodeOffset++] = (byte)((CONFIRM_SELECT_IN_INVENTORY >> 16) + 0xc0);
+            outRom[newCodeOffset++] = (byte)COLLECT_STATUS_FLAGS;
+            outRom[newCodeOffset++] = (byte)(COLLECT_STATUS_FLAGS >> 8);
+            outRom[newCodeOffset++] = (byte)((COLLECT_STATUS_FLAGS >> 16) + 0xc0);
             outRom[newCodeOffset++] = 0x22;
             outRom[newCodeOffset++] = (byte)COMMON_APPLY_PALETTE;
             outRom[newCodeOffset++] = (byte)(COMMON_APPLY_PALETTE >> 8);
@@ -776,9 +776,9 @@ namespace SoMAncientCave.hacks
             outRom[newCodeOffset++] = 0xb0;         // bcs
             outRom[newCodeOffset++] = 0x04;
             outRom[newCodeOffset++] = 0x22;         // jsl
-            outRom[newCodeOffset++] = (byte)CONFIRM_SELECT_IN_INVENTORY;
-            outRom[newCodeOffset++] = (byte)(CONFIRM_SELECT_IN_INVENTORY >> 8);
-            outRom[newCodeOffset++] = (byte)((CONFIRM_SELECT_IN_INVENTORY >> 16) + 0xc0);
+            outRom[newCodeOffset++] = (byte)COLLECT_STATUS_FLAGS;
+            outRom[newCodeOffset++] = (byte)(COLLECT_STATUS_FLAGS >> 8);
+            outRom[newCodeOffset++] = (byte)((COLLECT_STATUS_FLAGS >> 16) + 0xc0);
             outRom[newCodeOffset++] = 0x6b;         // rtl
 
             outRom[585411] = 0x22;                  // jsl
@@ -798,9 +798,9 @@ namespace SoMAncientCave.hacks
             outRom[newCodeOffset++] = 0xb0;         // bcs
             outRom[newCodeOffset++] = 0x04;
             outRom[newCodeOffset++] = 0x22;         // jsl
-            outRom[newCodeOffset++] = (byte)CONFIRM_SELECT_IN_INVENTORY;
-            outRom[newCodeOffset++] = (byte)(CONFIRM_SELECT_IN_INVENTORY >> 8);
-            outRom[newCodeOffset++] = (byte)((CONFIRM_SELECT_IN_INVENTORY >> 16) + 0xc0);
+            outRom[newCodeOffset++] = (byte)COLLECT_STATUS_FLAGS;
+            outRom[newCodeOffset++] = (byte)(COLLECT_STATUS_FLAGS >> 8);
+            outRom[newCodeOffset++] = (byte)((COLLECT_STATUS_FLAGS >> 16) + 0xc0);
             outRom[newCodeOffset++] = 0x6b;         // rtl
 
             outRom[582428] = 0x22;                  // jsl
@@ -836,9 +836,9 @@ namespace SoMAncientCave.hacks
             outRom[newCodeOffset++] = 0xa4;
             outRom[newCodeOffset++] = 0x48;         // pha
             outRom[newCodeOffset++] = 0x22;         // jsl
-            outRom[newCodeOffset++] = (byte)CONFIRM_SELECT_IN_INVENTORY;
-            outRom[newCodeOffset++] = (byte)(CONFIRM_SELECT_IN_INVENTORY >> 8);
-            outRom[newCodeOffset++] = (byte)((CONFIRM_SELECT_IN_INVENTORY >> 16) + 0xc0);
+            outRom[newCodeOffset++] = (byte)COLLECT_STATUS_FLAGS;
+            outRom[newCodeOffset++] = (byte)(COLLECT_STATUS_FLAGS >> 8);
+            outRom[newCodeOffset++] = (byte)((COLLECT_STATUS_FLAGS >> 16) + 0xc0);
             outRom[newCodeOffset++] = 0xc2;         // 16 bit A
             outRom[newCodeOffset++] = 0x20;
             outRom[newCodeOffset++] = 0x68;         // pla
@@ -888,9 +888,9 @@ namespace SoMAncientCave.hacks
             outRom[newCodeOffset++] = 0xb0;         // bcs
             outRom[newCodeOffset++] = 0x04;
             outRom[newCodeOffset++] = 0x22;         // jsl
-            outRom[newCodeOffset++] = (byte)CONFIRM_SELECT_IN_INVENTORY;
-            outRom[newCodeOffset++] = (byte)(CONFIRM_SELECT_IN_INVENTORY >> 8);
-            outRom[newCodeOffset++] = (byte)((CONFIRM_SELECT_IN_INVENTORY >> 16) + 0xc0);
+            outRom[newCodeOffset++] = (byte)COLLECT_STATUS_FLAGS;
+            outRom[newCodeOffset++] = (byte)(COLLECT_STATUS_FLAGS >> 8);
+            outRom[newCodeOffset++] = (byte)((COLLECT_STATUS_FLAGS >> 16) + 0xc0);
             outRom[newCodeOffset++] = 0x6b;         // rtl
 
             outRom[584466] = 0x22;                  // jsl
@@ -910,9 +910,9 @@ namespace SoMAncientCave.hacks
             outRom[newCodeOffset++] = 0xb0;         // bcs
             outRom[newCodeOffset++] = 0x04;
             outRom[newCodeOffset++] = 0x22;         // jsl
-            outRom[newCodeOffset++] = (byte)CONFIRM_SELECT_IN_INVENTORY;
-            outRom[newCodeOffset++] = (byte)(CONFIRM_SELECT_IN_INVENTORY >> 8);
-            outRom[newCodeOffset++] = (byte)((CONFIRM_SELECT_IN_INVENTORY >> 16) + 0xc0);
+            outRom[newCodeOffset++] = (byte)COLLECT_STATUS_FLAGS;
+            outRom[newCodeOffset++] = (byte)(COLLECT_STATUS_FLAGS >> 8);
+            outRom[newCodeOffset++] = (byte)((COLLECT_STATUS_FLAGS >> 16) + 0xc0);
             outRom[newCodeOffset++] = 0x6b;         // rtl
 
             outRom[584899] = 0x22;                  // jsl
@@ -932,9 +932,9 @@ namespace SoMAncientCave.hacks
             outRom[newCodeOffset++] = 0xb0;         // bcs
             outRom[newCodeOffset++] = 0x04;
             outRom[newCodeOffset++] = 0x22;         // jsl
-            outRom[newCodeOffset++] = (byte)CONFIRM_SELECT_IN_INVENTORY;
-            outRom[newCodeOffset++] = (byte)(CONFIRM_SELECT_IN_INVENTORY >> 8);
-            outRom[newCodeOffset++] = (byte)((CONFIRM_SELECT_IN_INVENTORY >> 16) + 0xc0);
+            outRom[newCodeOffset++] = (byte)COLLECT_STATUS_FLAGS;
+            outRom[newCodeOffset++] = (byte)(COLLECT_STATUS_FLAGS >> 8);
+            outRom[newCodeOffset++] = (byte)((COLLECT_STATUS_FLAGS >> 16) + 0xc0);
             outRom[newCodeOffset++] = 0x6b;         // rtl
 
             outRom[584932] = 0x22;                  // jsl
@@ -955,9 +955,9 @@ namespace SoMAncientCave.hacks
             outRom[newCodeOffset++] = 0xb0;         // bcs
             outRom[newCodeOffset++] = 0x04;
             outRom[newCodeOffset++] = 0x22;         // jsl
-            outRom[newCodeOffset++] = (byte)CONFIRM_SELECT_IN_INVENTORY;
-            outRom[newCodeOffset++] = (byte)(CONFIRM_SELECT_IN_INVENTORY >> 8);
-            outRom[newCodeOffset++] = (byte)((CONFIRM_SELECT_IN_INVENTORY >> 16) + 0xc0);
+            outRom[newCodeOffset++] = (byte)COLLECT_STATUS_FLAGS;
+            outRom[newCodeOffset++] = (byte)(COLLECT_STATUS_FLAGS >> 8);
+            outRom[newCodeOffset++] = (byte)((COLLECT_STATUS_FLAGS >> 16) + 0xc0);
             outRom[newCodeOffset++] = 0x6b;         // rtl
 
             outRom[584494] = 0x22;                  // jsl
@@ -977,9 +977,9 @@ namespace SoMAncientCave.hacks
             outRom[newCodeOffset++] = 0xb0;         // bcs
             outRom[newCodeOffset++] = 0x04;
             outRom[newCodeOffset++] = 0x22;         // jsl
-            outRom[newCodeOffset++] = (byte)CONFIRM_SELECT_IN_INVENTORY;
-            outRom[newCodeOffset++] = (byte)(CONFIRM_SELECT_IN_INVENTORY >> 8);
-            outRom[newCodeOffset++] = (byte)((CONFIRM_SELECT_IN_INVENTORY >> 16) + 0xc0);
+            outRom[newCodeOffset++] = (byte)COLLECT_STATUS_FLAGS;
+            outRom[newCodeOffset++] = (byte)(COLLECT_STATUS_FLAGS >> 8);
+            outRom[newCodeOffset++] = (byte)((COLLECT_STATUS_FLAGS >> 16) + 0xc0);
             outRom[newCodeOffset++] = 0x6b;         // rtl
 
             // This hook overwrites 6 bytes, with a jsl and two nops.
@@ -1074,7 +1074,7 @@ namespace SoMAncientCave.hacks
             outRom[newCodeOffset++] = 0x6b;         // rtl
 
             //copy original code
-            int temp = newCodeOffset;
+            int ORIGINAL_CODE = newCodeOffset;
             // Copies 53 bytes of the game's routine into new space so it can be called with jsl.
             // Each rts byte becomes rtl so the copy returns to a long call.
             for (int i = 121101; i <= 121153; i++)
@@ -1116,9 +1116,9 @@ namespace SoMAncientCave.hacks
             outRom[newCodeOffset++] = 0x00;
             outRom[newCodeOffset++] = 0xe1;
             outRom[newCodeOffset++] = 0x22;         // jsl to original code 
-            outRom[newCodeOffset++] = (byte)temp;
-            outRom[newCodeOffset++] = (byte)(temp >> 8);
-            outRom[newCodeOffset++] = (byte)((temp >> 16) + 0xc0);
+            outRom[newCodeOffset++] = (byte)ORIGINAL_CODE;
+            outRom[newCodeOffset++] = (byte)(ORIGINAL_CODE >> 8);
+            outRom[newCodeOffset++] = (byte)((ORIGINAL_CODE >> 16) + 0xc0);
             outRom[newCodeOffset++] = 0x6b;         // rtl
 
             outRom[newCodeOffset++] = 0x8a;         // label2: txa
@@ -1148,9 +1148,9 @@ namespace SoMAncientCave.hacks
             outRom[newCodeOffset++] = 0x00;
             outRom[newCodeOffset++] = 0xe1;
             outRom[newCodeOffset++] = 0x22;         // jsl to original code 
-            outRom[newCodeOffset++] = (byte)temp;
-            outRom[newCodeOffset++] = (byte)(temp >> 8);
-            outRom[newCodeOffset++] = (byte)((temp >> 16) + 0xc0);
+            outRom[newCodeOffset++] = (byte)ORIGINAL_CODE;
+            outRom[newCodeOffset++] = (byte)(ORIGINAL_CODE >> 8);
+            outRom[newCodeOffset++] = (byte)((ORIGINAL_CODE >> 16) + 0xc0);
             outRom[newCodeOffset++] = 0x6b;         // rtl
             outRom[newCodeOffset++] = 0xfa;         // plx
             outRom[newCodeOffset++] = 0x68;         // pla
