@@ -314,7 +314,6 @@ namespace AncientCaveDerandomizer
                 else if (o is RadioButton[])
                 {
                     RadioButton[] buttons = (RadioButton[])o;
-                    int bitsNeeded = (int)Math.Ceiling(Math.Log(buttons.Length, 2));
                     for (int i = 0; i < buttons.Length; i++)
                     {
                         if (buttons[i].Checked)
@@ -332,7 +331,6 @@ namespace AncientCaveDerandomizer
                 else if (o is TrackBar)
                 {
                     TrackBar bar = (TrackBar)o;
-                    int bitsNeeded = (int)Math.Ceiling(Math.Log(bar.Maximum + 1, 2));
                     int val = bar.Value;
                     // If the bar value appears more than once in values, the last match wins.
                     int index = -1;
@@ -351,7 +349,6 @@ namespace AncientCaveDerandomizer
                 else if (o is NumericUpDown)
                 {
                     NumericUpDown upDown = (NumericUpDown)o;
-                    int bitsNeeded = (int)Math.Ceiling(Math.Log((double)upDown.Maximum + 1, 2));
                     double val = (double)upDown.Value;
                     if (val != numericUpDownInitialValues[upDown])
                     {
@@ -364,7 +361,6 @@ namespace AncientCaveDerandomizer
                 else if (o is ComboBox)
                 {
                     ComboBox comboBox = (ComboBox)o;
-                    int bitsNeeded = (int)Math.Ceiling(Math.Log(comboBox.Items.Count, 2));
                     int val = comboBox.SelectedIndex;
                     if (val != comboboxInitialValues[comboBox])
                     {
@@ -374,7 +370,6 @@ namespace AncientCaveDerandomizer
                 else if (o is TabControl)
                 {
                     TabControl tabs = (TabControl)o;
-                    int bitsNeeded = (int)Math.Ceiling(Math.Log(tabs.TabCount, 2));
                     int val = tabs.SelectedIndex;
                     // The tab control is written even when it is unchanged from its default.
                     ret += tabProperties[tabs] + "=" + tabPropertyValues[tabs][val] + " ";
@@ -382,8 +377,6 @@ namespace AncientCaveDerandomizer
                 else if (o is CheckedListBox)
                 {
                     CheckedListBox clb = (CheckedListBox)o;
-                    int numItems = clb.Items.Count;
-                    int val = 0;
                     bool changedValues = false;
                     for (int i = 0; i < checkedListBoxStates[clb].Count; i++)
                     {

@@ -183,29 +183,29 @@ namespace Someditc
             Color[] highlightCol = new Color[16];
             for (int i = 0; i < 16; i++)
             {
-                byte arg0 = p.data[i, 0];
-                byte arg1 = p.data[i, 1];
-                byte arg2 = p.data[i, 2];
-                col[i] = Color.FromArgb(arg0, arg1, arg2);
+                byte red = p.data[i, 0];
+                byte green = p.data[i, 1];
+                byte blue = p.data[i, 2];
+                col[i] = Color.FromArgb(red, green, blue);
 
                 // Highlighting replaces every colour with one of two fixed colours, picked by
                 // brightness. A sum of 384 or more, about half of 3 x 255, gets the light colour
                 // and anything darker gets the dark one, so the tile shape stays visible whatever
                 // the palette.
-                if (arg0 + arg1 + arg2 >= 384)
+                if (red + green + blue >= 384)
                 {
-                    arg0 = 192;
-                    arg1 = 212;
-                    arg2 = 255;
+                    red = 192;
+                    green = 212;
+                    blue = 255;
                 }
                 else
                 {
-                    arg0 = 0;
-                    arg1 = 32;
-                    arg2 = 64;
+                    red = 0;
+                    green = 32;
+                    blue = 64;
                 }
 
-                highlightCol[i] = Color.FromArgb(arg0, arg1, arg2);
+                highlightCol[i] = Color.FromArgb(red, green, blue);
             }
             for (int i = 0; i < 8; i++)
             {
@@ -248,27 +248,27 @@ namespace Someditc
                     byte index = data[i * 8 + j];
                     if (index != noDrawIndex)
                     {
-                        byte arg0 = p.data[index, 0];
-                        byte arg1 = p.data[index, 1];
-                        byte arg2 = p.data[index, 2];
+                        byte red = p.data[index, 0];
+                        byte green = p.data[index, 1];
+                        byte blue = p.data[index, 2];
 
                         if (highlight)
                         {
-                            if (arg0 + arg1 + arg2 >= 384)
+                            if (red + green + blue >= 384)
                             {
-                                arg0 = 192;
-                                arg1 = 212;
-                                arg2 = 255;
+                                red = 192;
+                                green = 212;
+                                blue = 255;
                             }
                             else
                             {
-                                arg0 = 0;
-                                arg1 = 32;
-                                arg2 = 64;
+                                red = 0;
+                                green = 32;
+                                blue = 64;
                             }
                         }
 
-                        Color c = Color.FromArgb(arg0, arg1, arg2);
+                        Color c = Color.FromArgb(red, green, blue);
                         using (SolidBrush brush = new SolidBrush(c)) bufferG.FillRectangle(brush, j * m, i * m, m, m);
                     }
                 }
@@ -301,15 +301,15 @@ namespace Someditc
                         // that hang partly off an edge are clipped instead of throwing.
                         if (drawPosX >= 0 && drawPosX < bufferWidth && drawPosY >= 0 && drawPosY < bufferHeight)
                         {
-                            byte arg0 = p.data[index, 0];
-                            byte arg1 = p.data[index, 1];
-                            byte arg2 = p.data[index, 2];
+                            byte red = p.data[index, 0];
+                            byte green = p.data[index, 1];
+                            byte blue = p.data[index, 2];
 
                             // Bytes go in blue, green, red order: red is at offset 2 and blue at
                             // offset 0.
-                            buffer[(drawPosY * bufferWidth + drawPosX) * 3 + 2] = arg0;
-                            buffer[(drawPosY * bufferWidth + drawPosX) * 3 + 1] = arg1;
-                            buffer[(drawPosY * bufferWidth + drawPosX) * 3 + 0] = arg2;
+                            buffer[(drawPosY * bufferWidth + drawPosX) * 3 + 2] = red;
+                            buffer[(drawPosY * bufferWidth + drawPosX) * 3 + 1] = green;
+                            buffer[(drawPosY * bufferWidth + drawPosX) * 3 + 0] = blue;
                         }
                     }
                 }
@@ -332,27 +332,27 @@ namespace Someditc
                     byte index = data[i * 8 + j];
                     if (index != noDrawIndex)
                     {
-                        byte arg0 = p.data[index, 0];
-                        byte arg1 = p.data[index, 1];
-                        byte arg2 = p.data[index, 2];
+                        byte red = p.data[index, 0];
+                        byte green = p.data[index, 1];
+                        byte blue = p.data[index, 2];
 
                         if (highlight)
                         {
-                            if (arg0 + arg1 + arg2 >= 384)
+                            if (red + green + blue >= 384)
                             {
-                                arg0 = 192;
-                                arg1 = 212;
-                                arg2 = 255;
+                                red = 192;
+                                green = 212;
+                                blue = 255;
                             }
                             else
                             {
-                                arg0 = 0;
-                                arg1 = 32;
-                                arg2 = 64;
+                                red = 0;
+                                green = 32;
+                                blue = 64;
                             }
                         }
 
-                        Color c = Color.FromArgb(arg0, arg1, arg2);
+                        Color c = Color.FromArgb(red, green, blue);
 
                         int newJ = j * m;
                         if (xMirror)
@@ -385,27 +385,27 @@ namespace Someditc
                     byte index = data[i * 8 + j];
                     if (drawIndex0 || index != 0)
                     {
-                        byte arg0 = p.data[data[i * 8 + j], 0];
-                        byte arg1 = p.data[data[i * 8 + j], 1];
-                        byte arg2 = p.data[data[i * 8 + j], 2];
+                        byte red = p.data[data[i * 8 + j], 0];
+                        byte green = p.data[data[i * 8 + j], 1];
+                        byte blue = p.data[data[i * 8 + j], 2];
 
                         if (highlight)
                         {
-                            if (arg0 + arg1 + arg2 >= 384)
+                            if (red + green + blue >= 384)
                             {
-                                arg0 = 192;
-                                arg1 = 212;
-                                arg2 = 255;
+                                red = 192;
+                                green = 212;
+                                blue = 255;
                             }
                             else
                             {
-                                arg0 = 0;
-                                arg1 = 32;
-                                arg2 = 64;
+                                red = 0;
+                                green = 32;
+                                blue = 64;
                             }
                         }
 
-                        Color c = Color.FromArgb(arg0, arg1, arg2);
+                        Color c = Color.FromArgb(red, green, blue);
                         // Column j goes to column 7 - j, so the tile is flipped left to right.
                         using (SolidBrush brush = new SolidBrush(c)) bufferG.FillRectangle(brush, m * 7 - j * m, i * m, m, m);
                     }
