@@ -118,15 +118,15 @@ namespace SoMAncientCave.hacks.music {
 			file.Close();
 
 			int curFileIndex = 0;
-			ushort songLength = (ushort)((((byte)songData[curFileIndex]) + (((byte)songData[curFileIndex + 1]) << 8)));
+			ushort songLength = (ushort)(songData[curFileIndex] + (songData[curFileIndex + 1] << 8));
 			debugLog("FF4 song length = " + songLength.ToString("X"), "ct");
 			curFileIndex += 2;
-			ushort songHeader = (ushort)((((byte)songData[curFileIndex]) + (((byte)songData[curFileIndex + 1]) << 8)));
+			ushort songHeader = (ushort)(songData[curFileIndex] + (songData[curFileIndex + 1] << 8));
 			// Skips the header pointer plus two unused bytes before the eight channel pointers.
 			curFileIndex += 4;
 			ushort[] channelOffsets = new ushort[8];
 			for (int i = 0; i < 8; i++) {
-				channelOffsets[i] = (ushort)((((byte)songData[curFileIndex])) + (((byte)songData[curFileIndex + 1]) << 8));
+				channelOffsets[i] = (ushort)(songData[curFileIndex] + (songData[curFileIndex + 1] << 8));
 				// Channel pointers become relative to the song header. channelOffsets[0] is then
 				// subtracted so that channel 0's data starts at file offset 38.
 				channelOffsets[i] = (ushort)(channelOffsets[i] - songHeader);
@@ -161,7 +161,7 @@ namespace SoMAncientCave.hacks.music {
 					chOffset = songLength - 1;
 				}
 				if ((chOffset != 0) && (songData[chOffset] == 0xF6)) {
-					ushort jumpDest = (ushort)((((byte)songData[chOffset + 1])) + (((byte)songData[chOffset + 2]) << 8));
+					ushort jumpDest = (ushort)(songData[chOffset + 1] + (songData[chOffset + 2] << 8));
 					channelJumpsBack.Add(jumpDest);
 					debugLog("Channel " + i + " jumps back to " + jumpDest.ToString("X"), "ct");
 				} else {
