@@ -8,16 +8,16 @@ namespace SoMAncientCave.hacks
             // Each routine's start offset is captured just before it is written, so it is the
             // entry point passed to registerNewEvent. The routines are written in the order 24,
             // 25, 13 but registered in the order 13, 24, 25.
-            int storebackDiv10SubrOffsetFor24 = newCodeOffset;
+            int routineOffsetFor24 = newCodeOffset;
             print16BitValueToDialogue(outRom, ref newCodeOffset, layer3);
-            int storebackDiv10SubrOffsetFor25 = newCodeOffset;
+            int routineOffsetFor25 = newCodeOffset;
             print32BitValueToDialogue(outRom, ref newCodeOffset, layer3);
-            int storebackDiv10SubrOffsetFor13 = newCodeOffset;
+            int routineOffsetFor13 = newCodeOffset;
             // The registration order is kept exactly as shown. Reordering these calls changes
             // which offset each registered event receives.
-            customEventManager.registerNewEvent(storebackDiv10SubrOffsetFor13);
-            customEventManager.registerNewEvent(storebackDiv10SubrOffsetFor24);
-            customEventManager.registerNewEvent(storebackDiv10SubrOffsetFor25);
+            customEventManager.registerNewEvent(routineOffsetFor13);
+            customEventManager.registerNewEvent(routineOffsetFor24);
+            customEventManager.registerNewEvent(routineOffsetFor25);
 
             int div10SubrOffset = layer3.div10SubrOffset;
 
